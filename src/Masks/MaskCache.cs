@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
+using System.IO;
+using StbImageSharp;
 using Engine;
 using Engine.MathEx;
 
@@ -47,6 +49,19 @@ namespace Masks
 				position.Clamp(Vec2i.Zero, new Vec2i(size.X - 1, size.Y - 1));
 				// Bits are stored row by row, size.X per row.
 				return bits.Get(position.Y * size.X + position.X);
+			}
+
+			public bool LoadFromPath(string path)
+			{
+				if (!File.Exists(path))
+					return false;
+				// Bit y * width + x is set where that pixel's alpha is at least 128.
+				ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(path), ColorComponents.RedGreenBlueAlpha);
+				size = new Vec2i(image.Width, image.Height);
+				bits = new BitArray(image.Width * image.Height);
+				for (int i = 0; i < bits.Length; i++)
+					bits[i] = image.Data[i * 4 + 3] >= 128;
+				return true;
 			}
 		}
 	}
