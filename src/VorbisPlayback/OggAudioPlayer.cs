@@ -30,7 +30,7 @@ namespace VorbisPlayback
 		public abstract void StartAudioStream();
 		public abstract bool IsSoundRealPlaying();
 
-		private byte[] buffer = new byte[BufferThreshold * 4];
+		protected byte[] buffer = new byte[BufferThreshold * 4];
 
 		/////////////////////////////////////////////
 
