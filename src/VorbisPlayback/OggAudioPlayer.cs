@@ -100,9 +100,9 @@ namespace VorbisPlayback
 			return false;
 		}
 
-		internal bool ReadNextHeaderPacket(OggVorbisTheora.ogg.Packet packet, ref bool played)
+		internal bool ReadNextHeaderPacket(OggVorbisTheora.ogg.Packet packet, ref bool needsMoreData)
 		{
-			played = false;
+			needsMoreData = false;
 
 			// After three headers have been read, this method returns false, so the caller moves
 			// on to audio decoding.
@@ -124,7 +124,7 @@ namespace VorbisPlayback
 
 			// No complete packet is ready yet; the caller must page in more data before asking
 			// again.
-			played = true;
+			needsMoreData = true;
 			return true;
 		}
 

@@ -30,9 +30,9 @@ namespace VorbisPlayback
 				streamState.Dispose();
 			}
 
-			bool played = false;
-			while (ReadNextHeaderPacket(packet, ref played))
-				if (played && !PageInNextPage())
+			bool needsMoreData = false;
+			while (ReadNextHeaderPacket(packet, ref needsMoreData))
+				if (needsMoreData && !PageInNextPage())
 					throw new Exception(TextDecoder.l("SQBuAHYAYQBsAGkAZAAgAHMAdAByAGUAYQBtAA=="));
 			InitSynthesis();
 			StartAudioStream();
