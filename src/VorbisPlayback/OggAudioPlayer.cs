@@ -159,7 +159,7 @@ namespace VorbisPlayback
 							{
 								// Float samples in about -1..1 are scaled to 16-bit range and
 								// clamped, since decoded values can overshoot.
-								int value = (int)(*((float*)(*(pcm + channel)) + writtenInSamples) * 32767.0f);
+								int value = (int)(pcm[channel][writtenInSamples] * 32767.0f);
 								if (value < -32768)
 									value = -32768;
 								if (value > 32767)
