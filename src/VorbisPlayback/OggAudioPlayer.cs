@@ -165,7 +165,7 @@ namespace VorbisPlayback
 								if (value > 32767)
 									value = 32767;
 								if (value < 0)
-									value |= BufferThreshold;
+									value |= 0x8000;
 
 								// Samples are written little-endian, low byte first, channels
 								// interleaved per frame.
