@@ -3,7 +3,7 @@ using System;
 namespace VorbisPlayback
 {
 	/// <summary>
-	/// Defines the abstract class <see cref="OggAudioPlayer"/>.
+	/// Decodes the Vorbis audio of an Ogg stream into 16-bit PCM for a sound device.
 	/// </summary>
 	internal abstract class OggAudioPlayer : IDisposable
 	{
